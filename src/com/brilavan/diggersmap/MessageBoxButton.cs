@@ -1,0 +1,10 @@
+namespace com.brilavan.diggersmap
+{
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1,
+        YesNo = 2,
+        YesNoCancel = 3,
+    }
+}

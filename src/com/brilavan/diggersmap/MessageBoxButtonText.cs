@@ -1,0 +1,10 @@
+namespace com.brilavan.diggersmap
+{
+    public enum MessageBoxButtonText
+    {
+        Ok,
+        Cancel,
+        Yes,
+        No,
+    }
+}

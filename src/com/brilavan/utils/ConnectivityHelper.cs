@@ -1,0 +1,14 @@
+using Android.Net;
+
+namespace com.brilavan.utils
+{
+	public class ConnectivityHelper
+	{
+		public bool IsNetworkConnected()
+		{
+			var connectivityManager = (ConnectivityManager) MyApplication.AppContext.GetSystemService("connectivity");
+			var netInfo = connectivityManager.ActiveNetworkInfo;
+			return netInfo != null && netInfo.IsConnected;
+		}
+	}
+}
