@@ -4,6 +4,7 @@ using Android.Runtime;
 
 namespace com.brilavan.utils
 {
+	[Android.App.Application]
 	public class MyApplication : Android.App.Application
 	{
 		private static Context _context;

@@ -5,7 +5,6 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Plugin.InAppBilling;
-using com.brilavan.droid.diggersmap;
 using com.brilavan.utils;
 
 namespace com.brilavan.diggersmap.Helpers
@@ -71,7 +70,7 @@ namespace com.brilavan.diggersmap.Helpers
             {
                 if (flag)
                 {
-                    var bonusPackProductId = SettingsActivity.InAppPurchaseBonusPackProductId;
+                    productId = SettingsActivity.InAppPurchaseBonusPackProductId;
                 }
 
                 await MakePurchaseAsync(productId);

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Fragment.App;
+using DataAccess;
+
+namespace com.brilavan.diggersmap
+{
+    /// <summary>
+    /// Finds sites by a part of their name; a tap shows the site on the map.
+    /// </summary>
+    public class SearchFragment : Fragment
+    {
+        private List<Location> results = new List<Location>();
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            Activity.Title = "Search";
+            var view = inflater.Inflate(Resource.Layout.Search, null);
+            var text = view.FindViewById<EditText>(Resource.Id.search_text);
+            var message = view.FindViewById<TextView>(Resource.Id.search_message);
+            var list = view.FindViewById<ListView>(Resource.Id.search_results);
+
+            view.FindViewById<Button>(Resource.Id.search_button).Click += (sender, e) =>
+            {
+                var query = text.Text.Trim();
+                results = query.Length == 0 ? new List<Location>() : Repository.SearchLocations(query);
+                message.Text = query.Length == 0 ? "Type a part of a site's name." : "Found: " + results.Count;
+                list.Adapter = new ArrayAdapter<string>(Activity, Android.Resource.Layout.SimpleListItem1,
+                    results.Select(l => l.name + " (" + l.status + ")").ToList());
+            };
+            list.ItemClick += (sender, e) => ShowOnMap(results[e.Position]);
+            return view;
+        }
+
+        // The map moves to the site and opens its info window once its marker is loaded.
+        public static void ShowOnMap(Location location)
+        {
+            MapFragment.LocationToSelect = location;
+            HomeView.Instance.ListItemClicked(0);
+        }
+    }
+}
