@@ -348,8 +348,9 @@ namespace Android.App
         internal readonly List<(string text, EventHandler<DialogClickEventArgs> handler, int which)> Buttons =
             new List<(string, EventHandler<DialogClickEventArgs>, int)>();
 
-        public AlertDialog(Context context) { }
+        public AlertDialog(Context context) { Owner = context as Activity; }
 
+        internal Activity Owner { get; }
         public string Title { get; set; }
         public string Message { get; set; }
         public bool Cancelable { get; set; } = true;

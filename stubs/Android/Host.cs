@@ -55,7 +55,8 @@ namespace StandIn
         public static string VersionName => (string)manifest.Attribute(XName.Get("versionName", "http://schemas.android.com/apk/res/android"));
 
         public static Activity Top => Activities.LastOrDefault();
-        public static AlertDialog Dialog => Dialogs.LastOrDefault();
+        /// <summary>The dialogs of the top activity, the topmost last.</summary>
+        public static IEnumerable<AlertDialog> ShownDialogs => Dialogs.Where(d => d.Owner == null || d.Owner == Top);
 
         public static void AddLog(string line)
         {
@@ -183,6 +184,7 @@ namespace StandIn
             var wasTop = activity == Top;
             if (activity.IsResumed) activity.PerformPause();
             Activities.Remove(activity);
+            Dialogs.RemoveAll(d => d.Owner == activity);
             activity.PerformDestroy();
             if (activity.Caller != null && Activities.Contains(activity.Caller))
                 activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);

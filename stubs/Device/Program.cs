@@ -79,7 +79,8 @@ public class Phone
             case "screen":
                 return null;
             case "back":
-                if (Host.Dialog != null) { if (Host.Dialog.Cancelable) Host.Dialog.Dismiss(); return null; }
+                var dialog = Host.ShownDialogs.LastOrDefault();
+                if (dialog != null) { if (dialog.Cancelable) dialog.Dismiss(); return null; }
                 var drawer = top?.ContentView?.FindViewById<AndroidX.DrawerLayout.Widget.DrawerLayout>(Host.ResourceId("id", "drawerLayout"));
                 if (drawer != null && drawer.IsOpen) drawer.CloseDrawers();
                 else top?.Finish();
@@ -96,7 +97,7 @@ public class Phone
                 return SelectItem(top, w[1]) ? null : "no menu item " + w[1];
             case "button":
                 var text = string.Join(" ", w.Skip(1));
-                return Host.Dialogs.LastOrDefault(d => d.ButtonTexts.Contains(text))?.Press(text) == true ? null : "no dialog button " + text;
+                return Host.ShownDialogs.LastOrDefault(d => d.ButtonTexts.Contains(text))?.Press(text) == true ? null : "no dialog button " + text;
             case "gps":
                 Host.LastKnownLocation = new Android.Locations.Location { Latitude = double.Parse(w[1], Invariant), Longitude = double.Parse(w[2], Invariant) };
                 return null;
@@ -194,7 +195,7 @@ public class Phone
                     break;
             }
         }
-        foreach (var dialog in Host.Dialogs)
+        foreach (var dialog in Host.ShownDialogs)
             s.AppendLine("dialog: " + dialog.Title + " | " + dialog.Message + " | " + string.Join(" ", dialog.ButtonTexts.Select(b => "[" + b + "]")));
         if (Host.Hud != null) s.AppendLine("HUD: " + Host.Hud);
         lock (Host.Log)
