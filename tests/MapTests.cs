@@ -57,13 +57,18 @@ public class MapTests
     }
 
     [Fact]
-    public void DenyLeavesTheMapUsable()
+    public void DenyLeavesTheMapUsableAndTheNextRequestSaysWhy()
     {
-        var screens = Device.Run(Device.NewDataDir(), "gps 36.5 -119.25", "button Deny", "map mylocation", "map camera 39.5 -116.5 7");
+        var dir = Device.NewDataDir();
+        var screens = Device.Run(dir, "gps 36.5 -119.25", "button Deny", "map mylocation", "map camera 39.5 -116.5 7");
         Assert.DoesNotContain("dialog:", screens[2]);
         Assert.Contains("my-location off", screens[2]);
         Assert.Contains("! the my-location button is not shown", screens[3]);
         Assert.Contains("[HomeView] Mineral Map [20]", screens[4]);
+
+        screens = Device.Run(dir, "button Yes");
+        Assert.Contains("dialog:  | The app will be displaying minerals based on your current location. Grant permission? | [Yes] [No]", screens[0]);
+        Assert.Contains("dialog: Permission", screens[1]);
     }
 
     [Fact]

@@ -402,6 +402,10 @@ namespace AndroidX.Core.App
     {
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode) =>
             Host.RequestPermissions(activity, permissions, requestCode);
+
+        /// <summary>True once the user has refused the permission.</summary>
+        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) =>
+            Host.IsRefused(permission);
     }
 }
 

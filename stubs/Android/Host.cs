@@ -191,11 +191,14 @@ namespace StandIn
             if (wasTop && Top != null && !Top.IsResumed) Top.PerformResume();
         }
 
-        // Permissions: granted ones are kept in the data folder, so a later start finds them.
+        // Permissions: the answers are kept in the data folder, so a later start finds them.
         static string PermissionsFile => Path.Combine(DataDir, "permissions");
 
-        public static bool IsGranted(string permission) =>
-            File.Exists(PermissionsFile) && File.ReadAllLines(PermissionsFile).Contains(permission);
+        public static bool IsGranted(string permission) => Answers().LastOrDefault(a => a.EndsWith(" " + permission)) == "granted " + permission;
+
+        public static bool IsRefused(string permission) => Answers().LastOrDefault(a => a.EndsWith(" " + permission)) == "refused " + permission;
+
+        static string[] Answers() => File.Exists(PermissionsFile) ? File.ReadAllLines(PermissionsFile) : new string[0];
 
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
@@ -206,7 +209,7 @@ namespace StandIn
             };
             EventHandler<DialogClickEventArgs> answer(bool allow) => (s, e) =>
             {
-                if (allow) File.AppendAllLines(PermissionsFile, permissions);
+                File.AppendAllLines(PermissionsFile, permissions.Select(p => (allow ? "granted " : "refused ") + p));
                 var results = permissions.Select(p => allow ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied).ToArray();
                 activity.OnRequestPermissionsResult(requestCode, permissions, results);
             };

@@ -5,13 +5,14 @@ using Android.App;
 using Android.Content.PM;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
+using com.brilavan.diggersmap;
 
 namespace com.brilavan.utils
 {
     /// <summary>
     /// Runtime permissions (Android 6 and later): asks the system for the permissions not granted
     /// yet and calls back with the answer, which the activity hands on through
-    /// OnRequestPermissionsResult.
+    /// OnRequestPermissionsResult. After a refusal the message first says why they are needed.
     /// </summary>
     public static class Android6PermissionsHelper
     {
@@ -27,7 +28,19 @@ namespace com.brilavan.utils
             }
 
             callbacks[(int)requestCode] = callback;
-            ActivityCompat.RequestPermissions(activity, missing, (int)requestCode);
+            if (!missing.Any(p => ActivityCompat.ShouldShowRequestPermissionRationale(activity, p)))
+            {
+                ActivityCompat.RequestPermissions(activity, missing, (int)requestCode);
+                return;
+            }
+
+            MessageBoxHelper.Show(activity, yes =>
+            {
+                if (yes)
+                    ActivityCompat.RequestPermissions(activity, missing, (int)requestCode);
+                else
+                    OnRequestPermissionsResult((int)requestCode, missing, new Permission[0]);
+            }, message, string.Empty, MessageBoxButton.YesNo);
         }
 
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
