@@ -124,7 +124,7 @@ namespace Android.Content
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);
 
-        public virtual void StartActivity(Intent intent) => Host.StartActivity(this, intent, -1);
+        public virtual void StartActivity(Intent intent) => Host.StartActivity(intent, -1);
     }
 
     public class ContextWrapper : Context { }
@@ -308,7 +308,6 @@ namespace Android.App
         internal Activity Caller;
         internal int RequestCode;
         internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
 
         public LayoutInflater LayoutInflater => new LayoutInflater(this, null);
         public MenuInflater MenuInflater => new MenuInflater();
@@ -317,7 +316,7 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View => content?.FindViewById<T>(id);
         public void RunOnUiThread(Action action) => Host.RunOnUiThread(action);
         public void SetProgress(int progress) => Progress = progress;
-        public void StartActivityForResult(Intent intent, int requestCode) => Host.StartActivity(this, intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode) => Host.StartActivity(intent, requestCode);
         public void SetResult(Result resultCode) => ResultCode = resultCode;
 
         public void Finish()

@@ -159,7 +159,7 @@ namespace StandIn
             s.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\\\", "\\");
 
         // Activities: one on top of the other, as the system's back stack keeps them.
-        public static void StartActivity(Context from, Intent intent, int requestCode)
+        public static void StartActivity(Intent intent, int requestCode)
         {
             if (intent.ComponentType == null)
             {
@@ -187,7 +187,7 @@ namespace StandIn
             Dialogs.RemoveAll(d => d.Owner == activity);
             activity.PerformDestroy();
             if (activity.Caller != null && Activities.Contains(activity.Caller))
-                activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
+                activity.Caller.PerformActivityResult(activity.RequestCode, activity.ResultCode, null);
             if (wasTop && Top != null && !Top.IsResumed) Top.PerformResume();
         }
 
