@@ -194,11 +194,12 @@ namespace StandIn
         // Permissions: the answers are kept in the data folder, so a later start finds them.
         static string PermissionsFile => Path.Combine(DataDir, "permissions");
 
-        public static bool IsGranted(string permission) => Answers().LastOrDefault(a => a.EndsWith(" " + permission)) == "granted " + permission;
+        public static bool IsGranted(string permission) => LastAnswer(permission) == "granted " + permission;
 
-        public static bool IsRefused(string permission) => Answers().LastOrDefault(a => a.EndsWith(" " + permission)) == "refused " + permission;
+        public static bool IsRefused(string permission) => LastAnswer(permission) == "refused " + permission;
 
-        static string[] Answers() => File.Exists(PermissionsFile) ? File.ReadAllLines(PermissionsFile) : new string[0];
+        static string LastAnswer(string permission) =>
+            File.Exists(PermissionsFile) ? File.ReadAllLines(PermissionsFile).LastOrDefault(a => a.EndsWith(" " + permission)) : null;
 
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -29,8 +28,7 @@ namespace com.brilavan.diggersmap
         {
             base.OnResume();
             favorites = UserRepository.GetFavoriteLocations();
-            list.Adapter = new ArrayAdapter<string>(Activity, Android.Resource.Layout.SimpleListItem1,
-                favorites.Select(l => l.name + " (" + l.status + ")").ToList());
+            list.Adapter = SearchFragment.SiteRows(Activity, favorites);
         }
     }
 }

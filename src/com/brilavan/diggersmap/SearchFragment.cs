@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
@@ -28,11 +29,17 @@ namespace com.brilavan.diggersmap
                 var query = text.Text.Trim();
                 results = query.Length == 0 ? new List<Location>() : Repository.SearchLocations(query);
                 message.Text = query.Length == 0 ? "Type a part of a site's name." : "Found: " + results.Count;
-                list.Adapter = new ArrayAdapter<string>(Activity, Android.Resource.Layout.SimpleListItem1,
-                    results.Select(l => l.name + " (" + l.status + ")").ToList());
+                list.Adapter = SiteRows(Activity, results);
             };
             list.ItemClick += (sender, e) => ShowOnMap(results[e.Position]);
             return view;
+        }
+
+        // One row a site: its name and status.
+        public static ArrayAdapter<string> SiteRows(Context context, List<Location> locations)
+        {
+            return new ArrayAdapter<string>(context, Android.Resource.Layout.SimpleListItem1,
+                locations.Select(l => l.name + " (" + l.status + ")").ToList());
         }
 
         // The map moves to the site and opens its info window once its marker is loaded.
