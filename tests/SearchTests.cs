@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class SearchTests
@@ -26,10 +27,19 @@ public class SearchTests
     }
 
     [Fact]
-    public void AResultIsSelectedOnTheMap()
+    public void AResultIsSelectedOnTheMapUnlessTheMapHidesIt()
     {
-        var screens = Device.Run(Device.NewDataDir(), "button Deny", "item nav_search", "type search_text Creek 130", "tap search_button", "row search_results 0");
+        var search = new[] { "item nav_search", "type search_text Creek 130", "tap search_button", "row search_results 0" };
+        var screens = Device.Run(Device.NewDataDir(), new[] { "button Deny" }.Concat(search)
+            .Append("item declaration_prospect").Concat(search).Append("back").Append("item declaration_prospect")
+            .Concat(new[] { "item nav_map", "item action_settings", "tap settings_dataset", "row dataset_list 3" }).Concat(search)
+            .Concat(new[] { "back", "item nav_map", "map camera 39.5 -116.5 7" }).ToArray());
         Assert.Contains("camera 40, -117.5 zoom 15", screens[5]);
         Assert.Matches(@"info window \(marker \d+\): Bear Creek 130 / Prospect: AU AG", screens[5]);
+        // Hidden by its status, then by the Platinum dataset: its details open, and the map stays free.
+        Assert.Contains("[DetailsActivity] Details\n  TextView details_name: Bear Creek 130", screens[10]);
+        Assert.Contains("[DetailsActivity] Details\n  TextView details_name: Bear Creek 130", screens[20]);
+        Assert.Contains("[HomeView] Platinum [3]", screens[23]);
+        Assert.Contains("camera 39.5, -116.5 zoom 7", screens[23]);
     }
 }

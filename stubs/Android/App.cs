@@ -49,7 +49,7 @@ namespace Android
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer }
 
     [AttributeUsage(AttributeTargets.Assembly)]
     public class ResourceDesignerAttribute : Attribute
@@ -67,7 +67,7 @@ namespace Android.OS
 
 namespace Android.Content.PM
 {
-    public enum Permission { Denied = -1, Granted = 0 }
+    public enum Permission { Denied, Granted }
 
     public class PackageInfo : Java.Lang.Object
     {
@@ -102,7 +102,7 @@ namespace Android.Content.Res
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0 }
+    public enum FileCreationMode { Private }
 
     public abstract class Context : Java.Lang.Object
     {
@@ -111,7 +111,6 @@ namespace Android.Content
 
         public virtual Android.Content.Res.Resources Resources { get; } = new Android.Content.Res.Resources();
         public virtual string PackageName => Host.PackageName;
-        public virtual Context ApplicationContext => Android.App.Application.Context;
         public PackageManager PackageManager { get; } = new PackageManager();
         public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
 
@@ -145,11 +144,7 @@ namespace Android.Content
         public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var v) ? (int)v : defaultValue;
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public interface ISharedPreferences
     {
@@ -272,7 +267,7 @@ namespace Android.Preferences
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1 }
+    public enum Result { Canceled, Ok }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class ApplicationAttribute : Attribute { }
@@ -286,11 +281,10 @@ namespace Android.App
 
     public class Application : ContextWrapper
     {
-        public Application() { }
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) { }
 
         public static Context Context { get; set; }
-        public override Context ApplicationContext => this;
+        public Context ApplicationContext => this;
         public virtual void OnCreate() { }
     }
 
@@ -303,19 +297,17 @@ namespace Android.App
         public bool IsFinishing { get; private set; }
         public bool IsDestroyed { get; private set; }
         public bool IsResumed { get; private set; }
-        public int Progress { get; private set; }
         public View ContentView => content;
         internal Activity Caller;
         internal int RequestCode;
         internal Result ResultCode = Result.Canceled;
 
         public LayoutInflater LayoutInflater => new LayoutInflater(this, null);
-        public MenuInflater MenuInflater => new MenuInflater();
 
         public void SetContentView(int layoutResId) => content = LayoutInflater.Inflate(layoutResId, null);
         public T FindViewById<T>(int id) where T : View => content?.FindViewById<T>(id);
         public void RunOnUiThread(Action action) => Host.RunOnUiThread(action);
-        public void SetProgress(int progress) => Progress = progress;
+        public void SetProgress(int progress) { }
         public void StartActivityForResult(Intent intent, int requestCode) => Host.StartActivity(intent, requestCode);
         public void SetResult(Result resultCode) => ResultCode = resultCode;
 
@@ -344,8 +336,8 @@ namespace Android.App
 
     public class AlertDialog : Java.Lang.Object
     {
-        internal readonly List<(string text, EventHandler<DialogClickEventArgs> handler, int which)> Buttons =
-            new List<(string, EventHandler<DialogClickEventArgs>, int)>();
+        internal readonly List<(string text, EventHandler<DialogClickEventArgs> handler)> Buttons =
+            new List<(string, EventHandler<DialogClickEventArgs>)>();
 
         public AlertDialog(Context context) { Owner = context as Activity; }
 
@@ -355,7 +347,7 @@ namespace Android.App
         public bool Cancelable { get; set; } = true;
         public IEnumerable<string> ButtonTexts => Buttons.Select(b => b.text);
 
-        internal void AddButton(string text, EventHandler<DialogClickEventArgs> handler, int which) => Buttons.Add((text, handler, which));
+        internal void AddButton(string text, EventHandler<DialogClickEventArgs> handler) => Buttons.Add((text, handler));
 
         public void Show() => Host.Dialogs.Add(this);
         public void Dismiss() => Host.Dialogs.Remove(this);
@@ -366,7 +358,7 @@ namespace Android.App
             var button = Buttons.FirstOrDefault(b => b.text == text);
             if (button.text == null) return false;
             Dismiss();
-            button.handler?.Invoke(this, new DialogClickEventArgs(button.which));
+            button.handler?.Invoke(this, new DialogClickEventArgs());
             return true;
         }
 
@@ -379,8 +371,8 @@ namespace Android.App
             public Builder SetTitle(string title) { dialog.Title = title; return this; }
             public Builder SetMessage(string message) { dialog.Message = message; return this; }
             public Builder SetCancelable(bool cancelable) { dialog.Cancelable = cancelable; return this; }
-            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.AddButton(text, handler, -1); return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.AddButton(text, handler, -2); return this; }
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.AddButton(text, handler); return this; }
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.AddButton(text, handler); return this; }
             public AlertDialog Show() { dialog.Show(); return dialog; }
         }
     }
@@ -458,7 +450,7 @@ namespace Android.Locations
         public Location GetLastKnownLocation(string provider)
         {
             if (!Host.IsGranted(Manifest.Permission.AccessFineLocation) && !Host.IsGranted(Manifest.Permission.AccessCoarseLocation))
-                throw new Java.Lang.SecurityException("\"" + provider + "\" location provider requires ACCESS_FINE_LOCATION or ACCESS_COARSE_LOCATION permission.");
+                throw new Java.Lang.SecurityException("No location permission granted, so the " + provider + " position cannot be read.");
             return provider == GpsProvider ? Host.LastKnownLocation : null;
         }
     }

@@ -30,7 +30,6 @@ namespace StandIn
         class UiContext : SynchronizationContext
         {
             public override void Post(SendOrPostCallback d, object state) => Host.Post(() => d(state));
-            public override void Send(SendOrPostCallback d, object state) => RunOnUiThread(() => d(state));
         }
 
         /// <summary>Makes the calling thread the UI thread of a device whose data lives in dataDir.</summary>
@@ -145,13 +144,13 @@ namespace StandIn
         {
             var name = ResourceName("string", id);
             if (name == null || !strings.TryGetValue(name, out var value))
-                throw new Android.Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));
+                throw new Android.Content.Res.Resources.NotFoundException("No string resource has the id 0x" + id.ToString("x"));
             return value;
         }
 
         public static XElement LoadXml(string type, int id)
         {
-            var name = ResourceName(type, id) ?? throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
+            var name = ResourceName(type, id) ?? throw new Android.Content.Res.Resources.NotFoundException("No " + type + " resource has the id 0x" + id.ToString("x"));
             return XDocument.Load(Path.Combine(ResourcesDir, type, name + ".xml")).Root;
         }
 
@@ -214,8 +213,8 @@ namespace StandIn
                 var results = permissions.Select(p => allow ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied).ToArray();
                 activity.OnRequestPermissionsResult(requestCode, permissions, results);
             };
-            dialog.AddButton("Allow", answer(true), -1);
-            dialog.AddButton("Deny", answer(false), -2);
+            dialog.AddButton("Allow", answer(true));
+            dialog.AddButton("Deny", answer(false));
             dialog.Show();
         }
     }

@@ -18,21 +18,15 @@ namespace Java.Math
 
 namespace Java.Util
 {
-    public class Date : Java.Lang.Object
-    {
-        internal Date(DateTime value) { Value = value; }
-        internal DateTime Value { get; }
-    }
+    public class Date : Java.Lang.Object { }
 
-    public enum CalendarField { Year = 1 }
+    public enum CalendarField { Year }
 
     public class Calendar : Java.Lang.Object
     {
-        DateTime moment = DateTime.Now;
-
         public static Calendar Instance => new Calendar();
-        public Date Time => new Date(moment);
-        public void Add(CalendarField field, int amount) => moment = moment.AddYears(amount);
+        public Date Time => new Date();
+        public void Add(CalendarField field, int amount) { }
     }
 
     public class Locale : Java.Lang.Object
@@ -154,8 +148,8 @@ namespace Javax.Crypto
 {
     using Java.Security;
 
-    public enum CipherMode { EncryptMode = 1, DecryptMode = 2, WrapMode = 3, UnwrapMode = 4 }
-    public enum KeyType { PublicKey = 1, PrivateKey = 2, SecretKey = 3 }
+    public enum CipherMode { WrapMode, UnwrapMode }
+    public enum KeyType { SecretKey }
 
     public interface ISecretKey : IKey { }
 

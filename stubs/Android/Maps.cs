@@ -152,7 +152,7 @@ namespace Android.Gms.Maps
 
     public class GoogleMap : Java.Lang.Object
     {
-        public const int MapTypeNone = 0, MapTypeNormal = 1, MapTypeSatellite = 2, MapTypeTerrain = 3, MapTypeHybrid = 4;
+        public const int MapTypeNormal = 1, MapTypeSatellite = 2, MapTypeHybrid = 4;
         public const double ScreenWidth = 360, ScreenHeight = 640;
         readonly List<Marker> markers = new List<Marker>();
         IInfoWindowAdapter adapter;
@@ -176,7 +176,7 @@ namespace Android.Gms.Maps
         {
             var position = update.Apply(CameraPosition);
             CameraPosition = new CameraPosition(position.Target, Math.Clamp(position.Zoom, 2f, 21f));
-            Host.Post(() => CameraChange?.Invoke(this, new CameraChangeEventArgs(CameraPosition)));
+            Host.Post(() => CameraChange?.Invoke(this, new CameraChangeEventArgs()));
         }
 
         /// <summary>The region that the screen shows around the camera target at the camera's zoom.</summary>
@@ -236,16 +236,9 @@ namespace Android.Gms.Maps
             View GetInfoContents(Marker marker);
         }
 
-        public class CameraChangeEventArgs : EventArgs
-        {
-            public CameraChangeEventArgs(CameraPosition position) { Position = position; }
-            public CameraPosition Position { get; }
-        }
+        public class CameraChangeEventArgs : EventArgs { }
 
-        public class MyLocationButtonClickEventArgs : EventArgs
-        {
-            public bool Handled { get; set; }
-        }
+        public class MyLocationButtonClickEventArgs : EventArgs { }
 
         public class InfoWindowClickEventArgs : EventArgs
         {

@@ -50,7 +50,7 @@ namespace Flurry.Analytics
 
 namespace AndroidHUD
 {
-    public enum MaskType { None = 1, Clear = 2, Black = 3 }
+    public enum MaskType { Clear, Black }
 
     public class AndHUD
     {
@@ -63,14 +63,13 @@ namespace AndroidHUD
 
 namespace Plugin.InAppBilling
 {
-    public enum ItemType { InAppPurchase, Subscription }
-    public enum PurchaseState { Purchased, Canceled, Pending, Unknown }
-    public enum PurchaseError { BillingUnavailable, UserCancelled, ItemUnavailable, GeneralError }
+    public enum ItemType { InAppPurchase }
+    public enum PurchaseState { Purchased }
+    public enum PurchaseError { BillingUnavailable, UserCancelled, ItemUnavailable }
 
     public class InAppBillingProduct
     {
         public string ProductId { get; set; }
-        public string Name { get; set; }
         public string LocalizedPrice { get; set; }
         public string OriginalPrice { get; set; }
     }
@@ -84,8 +83,7 @@ namespace Plugin.InAppBilling
 
     public class InAppBillingPurchaseException : Exception
     {
-        public InAppBillingPurchaseException(PurchaseError error) : base(error.ToString()) { PurchaseError = error; }
-        public PurchaseError PurchaseError { get; }
+        public InAppBillingPurchaseException(PurchaseError error) : base(error.ToString()) { }
     }
 
     public interface IInAppBillingVerifyPurchase { }

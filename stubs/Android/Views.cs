@@ -22,20 +22,18 @@ namespace Android.Graphics
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
-    public enum LayerType { None = 0, Software = 1, Hardware = 2 }
+    public enum ViewStates { Visible, Gone }
+    public enum LayerType { Software }
 
     [Flags]
     public enum GravityFlags { Start = 8388611 }
 
     public class View : Java.Lang.Object
     {
-        public View(Context context) { Context = context; }
+        public View(Context context) { }
 
-        public Context Context { get; }
         public int Id { get; set; }
         public ViewStates Visibility { get; set; } = ViewStates.Visible;
-        public LayerType LayerType { get; private set; }
         public event EventHandler Click;
 
         public virtual IEnumerable<View> Children => Enumerable.Empty<View>();
@@ -49,7 +47,7 @@ namespace Android.Views
 
         public View FindViewById(int id) => Id == id ? this : Children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
-        public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) => LayerType = layerType;
+        public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) { }
     }
 
     public class ViewGroup : View
@@ -219,7 +217,6 @@ namespace Android.Widget
         public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) { this.objects = objects; }
 
         public int Count => objects.Count;
-        public T GetItem(int position) => objects[position];
         public string GetRowText(int position) => objects[position]?.ToString();
     }
 
@@ -271,7 +268,6 @@ namespace Android.Webkit
 
         public WebView(Context context) : base(context) { }
 
-        public string Url { get; private set; }
         public string Text { get; private set; } = string.Empty;
 
         public void SetWebViewClient(WebViewClient client) => this.client = client;
@@ -279,7 +275,6 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
-            Url = url;
             Host.Post(() => client?.OnPageStarted(this, url, null));
             Host.Post(() => chromeClient?.OnProgressChanged(this, 10));
             Host.Post(() =>
@@ -343,9 +338,8 @@ namespace AndroidX.AppCompat.App
     public class ActionBar : Java.Lang.Object
     {
         public int HomeAsUpIndicator { get; private set; }
-        public bool DisplayHomeAsUpEnabled { get; private set; }
         public void SetHomeAsUpIndicator(int resId) => HomeAsUpIndicator = resId;
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
     }
 
     public class AppCompatActivity : FragmentActivity
@@ -376,7 +370,7 @@ namespace AndroidX.Fragment.App
         FragmentManager childFragmentManager;
 
         public FragmentActivity Activity { get; internal set; }
-        public Android.Content.Res.Resources Resources => (Activity ?? throw new InvalidOperationException("Fragment " + this + " not attached to a context.")).Resources;
+        public Android.Content.Res.Resources Resources => (Activity ?? throw new InvalidOperationException(GetType().Name + " has no activity: it was never shown or has been destroyed.")).Resources;
         public bool HasOptionsMenu { get; set; }
         public bool RetainInstance { get; set; }
         public bool IsResumed { get; private set; }

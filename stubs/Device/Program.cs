@@ -104,7 +104,7 @@ public class Phone
             case "map":
                 var map = Views(top?.ContentView).OfType<MapView>().FirstOrDefault()?.Map;
                 if (map == null) return "no map on the screen";
-                Marker MarkerAt(string n) => map.Markers[int.Parse(n)];
+                Marker MarkerAt(string n) => map.Markers.ElementAtOrDefault(int.Parse(n));
                 switch (w[1])
                 {
                     case "camera":
@@ -112,11 +112,11 @@ public class Phone
                             new LatLng(double.Parse(w[2], Invariant), double.Parse(w[3], Invariant)), float.Parse(w[4], Invariant))));
                         return null;
                     case "marker":
-                        if (int.Parse(w[2]) >= map.Markers.Count) return "no marker " + w[2];
+                        if (MarkerAt(w[2]) == null) return "no marker " + w[2];
                         map.TapMarker(MarkerAt(w[2]));
                         return null;
                     case "info":
-                        if (int.Parse(w[2]) >= map.Markers.Count || map.InfoWindowMarker != MarkerAt(w[2])) return "no info window open for marker " + w[2];
+                        if (MarkerAt(w[2]) == null || map.InfoWindowMarker != MarkerAt(w[2])) return "no info window open for marker " + w[2];
                         map.TapInfoWindow(MarkerAt(w[2]));
                         return null;
                     case "mylocation":

@@ -4,18 +4,10 @@ using System.Text.Json;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Configuration["Logging:LogLevel:Default"] = "Warning";
-if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-{
-    builder.WebHost.UseUrls("http://127.0.0.1:5080");
-}
 // The app deserialises with Json.NET, so keep property names as declared (Title, Message, ...).
 builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
 
-var dataPath = Environment.GetEnvironmentVariable("SYSTEMSERVICE_DATA");
-if (string.IsNullOrEmpty(dataPath))
-{
-    dataPath = Path.Combine(AppContext.BaseDirectory, "data.json");
-}
+var dataPath = Path.Combine(AppContext.BaseDirectory, "data.json");
 var data = ServiceData.Load(dataPath);
 
 var app = builder.Build();

@@ -42,9 +42,19 @@ namespace com.brilavan.diggersmap
                 locations.Select(l => l.name + " (" + l.status + ")").ToList());
         }
 
-        // The map moves to the site and opens its info window once its marker is loaded.
+        // The map moves to the site and opens its info window once its marker is loaded. A site
+        // that the map's dataset or statuses hide never gets a marker, so its details open instead.
         public static void ShowOnMap(Location location)
         {
+            var codes = MapFragment.Instance.GetCodes();
+            if (!HomeView.SelectedStatuses.Contains(location.status) ||
+                (!string.IsNullOrEmpty(codes) && !(" " + location.code_list + " ").Contains(" " + codes + " ")))
+            {
+                var intent = new Intent(HomeView.Instance, typeof(DetailsActivity));
+                intent.PutExtra("Id", location.i);
+                HomeView.Instance.StartActivity(intent);
+                return;
+            }
             MapFragment.LocationToSelect = location;
             HomeView.Instance.ListItemClicked(0);
         }
