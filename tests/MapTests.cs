@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
+using System.Threading.Tasks;
 using Android.Gms.Ads;
 using Android.Widget;
 using com.brilavan.diggersmap;
 using com.brilavan.diggersmap.Helpers;
 using com.brilavan.utils;
+using Plugin.InAppBilling;
 using Xunit;
 using Location = DataAccess.Location;
 
@@ -97,6 +99,28 @@ public class InProcessMapTests
             Assert.Equal(-119.25, Location.CurrentLongitude);
             Assert.Contains("camera 36.5, -119.25 zoom", phone.Run("map mylocation"));
         });
+    }
+
+    [Fact]
+    public void TheDrawerAndTheMapDoNotWaitForTheStore()
+    {
+        var store = (InAppBillingImplementation)CrossInAppBilling.Current;
+        var answer = new TaskCompletionSource();
+        store.Answer = answer.Task;
+        try
+        {
+            Device.InProcess(Device.NewDataDir(), phone =>
+            {
+                Assert.Contains("[HomeView] Mineral Map [50+]", phone.Run("button Deny"));
+                Assert.Contains("drawer (open)", phone.Run("item home"));
+                answer.SetResult();
+                Assert.Matches("declaration_plant \"Plant\" ic_cb_checked", phone.Run("screen"));
+            });
+        }
+        finally
+        {
+            store.Answer = Task.CompletedTask;
+        }
     }
 
     [Fact]

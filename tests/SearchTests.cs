@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using SQLite;
 using Xunit;
 
 public class SearchTests
@@ -41,5 +43,20 @@ public class SearchTests
         Assert.Contains("[DetailsActivity] Details\n  TextView details_name: Bear Creek 130", screens[20]);
         Assert.Contains("[HomeView] Platinum [3]", screens[23]);
         Assert.Contains("camera 39.5, -116.5 zoom 7", screens[23]);
+    }
+
+    [Fact]
+    public void ASiteWithoutAMarkerOfItsOwnLeavesTheMapFree()
+    {
+        // Twin Creek stands where Bear Creek 130 does, whose marker is the one shown there.
+        var dir = Device.NewDataDir();
+        var database = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Documents")).FullName, "Locations.db");
+        File.Copy(Path.Combine(System.AppContext.BaseDirectory, "Assets", "Locations.db"), database);
+        using (var connection = new SQLiteConnection(database))
+            connection.Execute("INSERT INTO Location SELECT 300, 'Twin Creek', latitude, longitude, status, code_list, 0, source FROM Location WHERE i = 130");
+        var screens = Device.Run(dir, "button Deny", "item nav_search", "type search_text Twin", "tap search_button",
+            "row search_results 0", "map camera 39.5 -116.5 7");
+        Assert.Contains("camera 40, -117.5 zoom 15", screens[5]);
+        Assert.Contains("camera 39.5, -116.5 zoom 7", screens[6]);
     }
 }

@@ -115,7 +115,14 @@ namespace Plugin.InAppBilling
         /// <summary>Whether a purchase is paid: false unless a test sets it.</summary>
         public bool PurchasesSucceed { get; set; }
 
-        public Task<bool> ConnectAsync(bool enablePendingPurchases = true) => Task.FromResult(connected = true);
+        /// <summary>Completes when the store answers: at once unless a test holds it back.</summary>
+        public Task Answer { get; set; } = Task.CompletedTask;
+
+        public async Task<bool> ConnectAsync(bool enablePendingPurchases = true)
+        {
+            await Answer;
+            return connected = true;
+        }
 
         public Task DisconnectAsync()
         {

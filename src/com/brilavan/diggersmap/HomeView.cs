@@ -34,10 +34,6 @@ namespace com.brilavan.diggersmap
 			base.OnCreate(savedInstanceState);
 
             AllStatuses = new List<string> { "Occurrence", "Past Producer", "Plant", "Producer", "Prospect", "Unknown" };
-            // Setup is awaited before the views are looked up, so everything below runs after
-            // billing setup has finished. UpdateUiForPurchases is static and reaches this activity
-            // through _instance, which is set only at the end of this method.
-            await InAppBillingHelper.StartSetupAsync(this, UpdateUiForPurchases);
 
             drawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawerLayout);
             SupportActionBar.SetHomeAsUpIndicator(Resource.Drawable.ic_menu_white_24dp);
@@ -113,6 +109,10 @@ namespace com.brilavan.diggersmap
             // activity.
             _instance = this;
             NagMessageHelper.ShowNagMessageIfAvailable(ApplicationId, this);
+
+            // Billing setup is awaited last, so a slow store holds back neither the drawer nor the
+            // map. UpdateUiForPurchases is static and reaches this activity through _instance.
+            await InAppBillingHelper.StartSetupAsync(this, UpdateUiForPurchases);
         }
 
         private static string GetProductIdByName(string item)
@@ -279,6 +279,7 @@ namespace com.brilavan.diggersmap
         {
             // Disconnects before the base teardown, matching the setup made in OnCreate.
             InAppBillingHelper.Disconnect();
+            _instance = null;
             base.OnDestroy();
         }
     }

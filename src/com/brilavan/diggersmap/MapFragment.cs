@@ -48,6 +48,11 @@ namespace com.brilavan.diggersmap
         private LatLng swCoordPrev = new LatLng(0, 0);
         private bool isQueryRunning = false;
         /// <summary>
+        /// Set when a load found no marker for the pending selection; the load that the camera move
+        /// to it starts is then its last try.
+        /// </summary>
+        private bool selectionMissed;
+        /// <summary>
         /// Non-empty only while a query is running and the camera moved again; it flags that one
         /// more query is due when the current one ends.
         /// </summary>
@@ -266,10 +271,16 @@ namespace com.brilavan.diggersmap
                 }
             });
 
-            // Finds the marker whose stored id matches the pending selection. The pending value is
-            // cleared only when such a marker exists, so a later load can try again.
+            // Finds the marker whose stored id matches the pending selection. After a first miss
+            // the pending value stays for the load of the region that the camera has moved to; a
+            // second miss clears it, so later loads leave the camera where the user puts it.
             var marker = markers.FirstOrDefault(x => x.Value == _locationToSelect.i).Key;
-            if (marker == null) return;
+            if (marker == null && !selectionMissed)
+            {
+                selectionMissed = true;
+                return;
+            }
+            selectionMissed = false;
 
             if (marker != null)
             {
