@@ -114,7 +114,7 @@ public class InProcessMapTests
                 Assert.Contains("[HomeView] Mineral Map [50+]", phone.Run("button Deny"));
                 Assert.Contains("drawer (open)", phone.Run("item home"));
                 answer.SetResult();
-                Assert.Matches("declaration_plant \"Plant\" ic_cb_checked", phone.Run("screen"));
+                Assert.Contains("declaration_plant \"Plant\" ic_cb_checked", phone.Run("screen"));
             });
         }
         finally
