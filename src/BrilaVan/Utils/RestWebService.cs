@@ -47,7 +47,7 @@ namespace BrilaVan.Utils
                             }
 							catch (Exception ex)
 							{
-                                var message = $"Error deserialising, object type: {typeof(T)?.ToString()}" +
+                                var message = $"Error deserialising, object type: {typeof(T)}" +
                                               $" , exception: {ex.Message}";
                                 if (ex.InnerException != null)
                                     message += $" , inner exception: {ex.InnerException.Message}";
@@ -68,7 +68,7 @@ namespace BrilaVan.Utils
 			{
                 if (wexc.Response != null)
 				{
-					using (((HttpWebResponse)(wexc.Response)))
+					using (wexc.Response)
 					{
 						throw;
 					}

@@ -28,7 +28,7 @@ namespace com.brilavan.diggersmap
 
         public View GetInfoContents(Marker marker)
         {
-            View view = ((Android.App.Activity)_parent.Activity).LayoutInflater.Inflate(Resource.Layout.OverlayItem, null);
+            View view = _parent.Activity.LayoutInflater.Inflate(Resource.Layout.OverlayItem, null);
             TextView tvTitle = (TextView)view.FindViewById(Resource.Id.textView_title);
             tvTitle.Text = marker.Title;
             TextView tvSnippet = (TextView)view.FindViewById(Resource.Id.textView_description);

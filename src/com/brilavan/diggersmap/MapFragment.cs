@@ -125,7 +125,7 @@ namespace com.brilavan.diggersmap
 
             // Once location permission is granted, the current position is stored on Location
             // before any query is run.
-            Android6PermissionsHelper.CheckPermissionAndRequestIfNotGranted(this?.Activity, new string[] {
+            Android6PermissionsHelper.CheckPermissionAndRequestIfNotGranted(Activity, new string[] {
                 Android.Manifest.Permission.AccessFineLocation,
                 Android.Manifest.Permission.AccessCoarseLocation
             }, PermissionRequestCode.FINE_AND_COURSE_LOCATION, "The app will be displaying minerals based on your current location. Grant permission?",
@@ -243,9 +243,9 @@ namespace com.brilavan.diggersmap
 
         public void HideAds()
         {
-            if (this == null || this.Activity == null) return;
+            if (this.Activity == null) return;
 
-            var adsLayout = ((Android.App.Activity)this.Activity).FindViewById<Android.Widget.LinearLayout>(Resource.Id.mainAdView);
+            var adsLayout = this.Activity.FindViewById<Android.Widget.LinearLayout>(Resource.Id.mainAdView);
             adsLayout.Visibility = ViewStates.Gone;
 
             FlurryAgent.LogEvent("Hiding Ads");
@@ -309,8 +309,6 @@ namespace com.brilavan.diggersmap
 
         private void InfoWindowClicked(object sender, GoogleMap.InfoWindowClickEventArgs e)
         {
-            var title = e.Marker.Title;
-
             // Markers are matched by Id rather than by reference, because the event can hand over
             // a different wrapper for the same marker.
             var marker = markers.Keys.Where(c => c.Id == e.Marker.Id).FirstOrDefault();
@@ -505,7 +503,7 @@ namespace com.brilavan.diggersmap
         private void LoadLocations()
         {
             if (locations == null || isQueryRunning) return;
-            if ((object)this.Activity == null) return;
+            if (this.Activity == null) return;
 
             foreach (var item in locations)
             {

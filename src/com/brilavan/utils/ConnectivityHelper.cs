@@ -6,7 +6,7 @@ namespace com.brilavan.utils
 	{
 		public bool IsNetworkConnected()
 		{
-			var connectivityManager = (ConnectivityManager) MyApplication.AppContext.GetSystemService("connectivity");
+			var connectivityManager = (ConnectivityManager) MyApplication.AppContext.GetSystemService(Android.Content.Context.ConnectivityService);
 			var netInfo = connectivityManager.ActiveNetworkInfo;
 			return netInfo != null && netInfo.IsConnected;
 		}

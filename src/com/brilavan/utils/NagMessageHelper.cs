@@ -18,16 +18,16 @@ namespace com.brilavan.utils
 			try
 			{
 				var lastChecked = Setting.GetSetting(LAST_CHECKED_DATE);
-				var date = global::System.DateTime.Now;
+				var date = System.DateTime.Now;
 				if (lastChecked != null)
 				{
 					System.DateTime.TryParse(lastChecked, out date);
 				}
 
 				// Set last attempted date so that if the web service is offline, the app doesn't continually hammer it
-				Setting.SetSetting(LAST_CHECKED_DATE, global::System.DateTime.Now.ToString("dd MMM yyyy"));
+				Setting.SetSetting(LAST_CHECKED_DATE, System.DateTime.Now.ToString("dd MMM yyyy"));
 
-				global::System.Threading.ThreadPool.QueueUserWorkItem(o =>
+				System.Threading.ThreadPool.QueueUserWorkItem(o =>
 				{
 					var response = SystemServiceHelper.GetNagMessageRest(applicationId, date);
 					if (response != null)
