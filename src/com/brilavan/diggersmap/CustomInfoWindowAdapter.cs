@@ -21,7 +21,7 @@ namespace com.brilavan.diggersmap
         /// Returning null keeps the default window frame, so the map calls GetInfoContents for the
         /// inner content instead.
         /// </summary>
-        public View GetInfoWindow(Marker p0)
+        public View GetInfoWindow(Marker marker)
         {
             return null;
         }

@@ -28,7 +28,7 @@ namespace com.brilavan.diggersmap
         /// Static so the last camera position outlives this fragment and is reused when the map is
         /// recreated.
         /// </summary>
-        private static CameraPosition cp;
+        private static CameraPosition cameraPosition;
         private static string _oldSelectedMineral;
         private const string CurrentLocationCoordinates = "CurrentLocationCoordinates";
         private const string CurrentLocationZoom = "CurrentLocationZoom";
@@ -81,7 +81,7 @@ namespace com.brilavan.diggersmap
 
             // Only on the first map in the process: rebuild the camera from saved settings, else
             // start from the default point at zoom 6.
-            if (cp is null)
+            if (cameraPosition is null)
             {
                 double latitude = 37.797865;
                 double longitude = -122.402526;
@@ -91,12 +91,12 @@ namespace com.brilavan.diggersmap
                 // they must be read back with the same culture.
                 var culture = new CultureInfo("en-US");
 
-                var crLastCoordinates = Setting.GetSetting(CurrentLocationCoordinates);
-                if (crLastCoordinates != null)
+                var lastCoordinates = Setting.GetSetting(CurrentLocationCoordinates);
+                if (lastCoordinates != null)
                 {
                     // Stored as "latitude;longitude", for example "37.8;-122.4". A value with no
                     // ';' would leave only latlon[0].
-                    var latlon = crLastCoordinates.ToString().Split(';');
+                    var latlon = lastCoordinates.ToString().Split(';');
                     if (double.TryParse(latlon[0], NumberStyles.Float, culture, out double value))
                     {
                         latitude = value;
@@ -108,8 +108,8 @@ namespace com.brilavan.diggersmap
                     }
                 }
 
-                var clLastZoom = Setting.GetSetting(CurrentLocationZoom);
-                if (float.TryParse(clLastZoom, NumberStyles.Float, culture, out float valueZ))
+                var lastZoom = Setting.GetSetting(CurrentLocationZoom);
+                if (float.TryParse(lastZoom, NumberStyles.Float, culture, out float valueZ))
                 {
                     zoom = valueZ;
                 }
@@ -117,10 +117,10 @@ namespace com.brilavan.diggersmap
                 var camPos = CameraPosition.InvokeBuilder();
                 camPos.Target(latLng);
                 camPos.Zoom(zoom);
-                cp = camPos.Build();
+                cameraPosition = camPos.Build();
             }
 
-            map.MoveCamera(CameraUpdateFactory.NewCameraPosition(cp));
+            map.MoveCamera(CameraUpdateFactory.NewCameraPosition(cameraPosition));
             SetMapType();
 
             // Once location permission is granted, the current position is stored on Location
@@ -175,7 +175,7 @@ namespace com.brilavan.diggersmap
             {
                 // Saving the camera here lets OnMapReady restore the same view after the fragment
                 // or activity is recreated.
-                cp = map.CameraPosition;
+                cameraPosition = map.CameraPosition;
                 map.MyLocationButtonClick -= MyLocationButtonClick;
                 map.CameraChange -= MapCameraChanged;
                 map.InfoWindowClick -= InfoWindowClicked;
@@ -523,7 +523,7 @@ namespace com.brilavan.diggersmap
 
                 if (!overlap)
                 {
-                    var distance = Resources.GetString(Resource.String.mapTooltipFrom);
+                    var tooltip = Resources.GetString(Resource.String.mapTooltipFrom);
                     var status = item.status;
                     // A status such as "Past Producer" is looked up as the string resource
                     // "past_producer"; if no such resource exists, the raw text is kept.
@@ -534,18 +534,18 @@ namespace com.brilavan.diggersmap
                     }
 
                     var description = status + ": " + item.code_list;
-                    var marker = GetImageForMineral(item.code_list, false, item.demo);
-                    var bitmapDescriptor = BitmapDescriptorFactory.FromResource(marker);
+                    var icon = GetImageForMineral(item.code_list, false, item.demo);
+                    var bitmapDescriptor = BitmapDescriptorFactory.FromResource(icon);
 
                     var markerOptions = new MarkerOptions();
                     markerOptions.SetPosition(new LatLng(item.latitude, item.longitude));
                     markerOptions.SetTitle(item.name);
-                    markerOptions.SetSnippet(description + distance);
+                    markerOptions.SetSnippet(description + tooltip);
                     markerOptions.Anchor(0.5f, 0.5f);
                     markerOptions.SetIcon(bitmapDescriptor);
 
-                    var mkr = map.AddMarker(markerOptions);
-                    markers.Add(mkr, item.i);
+                    var marker = map.AddMarker(markerOptions);
+                    markers.Add(marker, item.i);
                 }
             }
 
@@ -560,9 +560,9 @@ namespace com.brilavan.diggersmap
                     var camPos = CameraPosition.InvokeBuilder();
                     camPos.Target(latLng);
                     camPos.Zoom(zoom);
-                    cp = camPos.Build();
+                    cameraPosition = camPos.Build();
 
-                    var update = CameraUpdateFactory.NewCameraPosition(cp);
+                    var update = CameraUpdateFactory.NewCameraPosition(cameraPosition);
                     map.MoveCamera(update);
                 });
                 SelectLocationById();
@@ -598,15 +598,15 @@ namespace com.brilavan.diggersmap
         /// order matters: "AU PGE_PT" gets the gold icon only when gold is unlocked, otherwise the
         /// platinum one.
         /// </summary>
-        public static int GetImageForMineral(string s, bool ignorePurchase, bool demo)
+        public static int GetImageForMineral(string codeList, bool ignorePurchase, bool demo)
         {
             string iconName = "Mineral";
 
-            var cId = MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
+            var mineralIconId = MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
 
             // Gem and gold icons appear only when purchased, when ignorePurchase is set, or when
             // the location is a demo. Otherwise the search moves on to the later tests.
-            if (s.Contains("GEM"))
+            if (codeList.Contains("GEM"))
             {
                 if (ignorePurchase || showGemImage || demo)
                 {
@@ -614,7 +614,7 @@ namespace com.brilavan.diggersmap
                     return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
                 }
             }
-            if (s.Contains("AU"))
+            if (codeList.Contains("AU"))
             {
                 if (ignorePurchase || showGoldImage || demo)
                 {
@@ -622,95 +622,95 @@ namespace com.brilavan.diggersmap
                     return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
                 }
             }
-            if (s.Contains("PGE_PT"))
+            if (codeList.Contains("PGE_PT"))
             {
                 iconName = "Platinum";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("PGE_PD"))
+            if (codeList.Contains("PGE_PD"))
             {
                 iconName = "Palladium";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
             // Space-bounded tests keep "AG" from matching inside other codes. Short codes like S,
             // SB, P and ZR use the same guard, but "CA", "TI" and "FE" do not.
-            if (s.Contains("AG ") || s.Contains(" AG") || s.Contains(" AG ") || s.Equals("AG"))
+            if (codeList.Contains("AG ") || codeList.Contains(" AG") || codeList.Contains(" AG ") || codeList.Equals("AG"))
             {
                 iconName = "Silver";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("LST"))
+            if (codeList.Contains("LST"))
             {
                 iconName = "Limestone";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("PB"))
+            if (codeList.Contains("PB"))
             {
                 iconName = "Lead";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("ABR_G"))
+            if (codeList.Contains("ABR_G"))
             {
                 iconName = "Garnet";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("FE"))
+            if (codeList.Contains("FE"))
             {
                 iconName = "Iron";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("COA"))
+            if (codeList.Contains("COA"))
             {
                 iconName = "Coal";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("QTZ"))
+            if (codeList.Contains("QTZ"))
             {
                 iconName = "Quartz";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("CU"))
+            if (codeList.Contains("CU"))
             {
                 iconName = "Copper";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains(" S ") || s.Equals("S"))
+            if (codeList.Contains(" S ") || codeList.Equals("S"))
             {
                 iconName = "Sulfur";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("PGE_RH"))
+            if (codeList.Contains("PGE_RH"))
             {
                 iconName = "Rhodium";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("CA"))
+            if (codeList.Contains("CA"))
             {
                 iconName = "Calcium";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains(" SB ") || s.Equals("SB") || s.Contains(" SB") || s.Contains("SB "))
+            if (codeList.Contains(" SB ") || codeList.Equals("SB") || codeList.Contains(" SB") || codeList.Contains("SB "))
             {
                 iconName = "Antimony";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains(" P ") || s.Equals("P"))
+            if (codeList.Contains(" P ") || codeList.Equals("P"))
             {
                 iconName = "Phosphate";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains("TI"))
+            if (codeList.Contains("TI"))
             {
                 iconName = "Titanium";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
-            if (s.Contains(" ZR ") || s.Equals("ZR") || s.Contains(" ZR") || s.Contains("ZR "))
+            if (codeList.Contains(" ZR ") || codeList.Equals("ZR") || codeList.Contains(" ZR") || codeList.Contains("ZR "))
             {
                 iconName = "Zirconium";
                 return MyApplication.AppContext.Resources.GetIdentifier(iconName.ToLower(), "drawable", MyApplication.AppContext.PackageName);
             }
 
-            return cId;
+            return mineralIconId;
         }
 
         private void UpdateTitle()

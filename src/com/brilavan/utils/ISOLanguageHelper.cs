@@ -20,11 +20,11 @@ namespace com.brilavan.utils
 
         private static void InitLanguageCodeMapping()
         {
-            var countries = Locale.GetISOLanguages();
-            localeMap = new Dictionary<string, Locale>(countries.Length);
-            foreach (var country in countries)
+            var languages = Locale.GetISOLanguages();
+            localeMap = new Dictionary<string, Locale>(languages.Length);
+            foreach (var language in languages)
             {
-                var locale = new Locale(country, "");
+                var locale = new Locale(language, "");
                 var iso3Language = locale.ISO3Language.ToLower();
                 if (!localeMap.ContainsKey(iso3Language))
                 {
@@ -33,11 +33,11 @@ namespace com.brilavan.utils
             }
         }
 
-        private static string ISO3CountryCodeToISO2CountryCode(string iso3CountryCode)
+        private static string ISO3LanguageCodeToISO2LanguageCode(string iso3LanguageCode)
         {
-            if (localeMap.ContainsKey(iso3CountryCode))
+            if (localeMap.ContainsKey(iso3LanguageCode))
             {
-                return localeMap[iso3CountryCode].Language;
+                return localeMap[iso3LanguageCode].Language;
             }
             else
             {
@@ -47,7 +47,7 @@ namespace com.brilavan.utils
 
         public static string GetCurrentLanguage()
         {
-            return ISO3CountryCodeToISO2CountryCode(Locale.Default.ISO3Language);
+            return ISO3LanguageCodeToISO2LanguageCode(Locale.Default.ISO3Language);
         }
     }
 }

@@ -25,9 +25,9 @@ namespace com.brilavan.utils
                 var provider = locationManager.GetBestProvider(criteria, false);
                 if (provider != null)
                 {
-                    var tempLocation = locationManager.GetLastKnownLocation(provider);
-                    if (tempLocation != null)
-                        gpsLocation = new LatLng(tempLocation.Latitude, tempLocation.Longitude);
+                    var lastKnownLocation = locationManager.GetLastKnownLocation(provider);
+                    if (lastKnownLocation != null)
+                        gpsLocation = new LatLng(lastKnownLocation.Latitude, lastKnownLocation.Longitude);
                 }
             }
             catch (System.Exception)

@@ -47,9 +47,9 @@ namespace com.brilavan.utils
 			_context.RunOnUiThread(() =>
 			{
 				FlurryAgent.LogEvent("Displayed nag message");
-				System.Action<bool> okButtonAction = t =>
+				System.Action<bool> okButtonAction = ok =>
 				{
-					if (t)
+					if (ok)
 					{
 						if (string.IsNullOrEmpty(link)) return;
                         var intent = new Intent(Intent.ActionView, Uri.Parse(link.Trim()));
